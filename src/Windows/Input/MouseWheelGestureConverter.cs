@@ -17,7 +17,7 @@ namespace QuaneniaSoftware.Windows.Input
         /// </summary>
         internal static bool IsDefinedMouseWheelAction(MouseWheelAction action)
         {
-            return (int)action >= 0 && (int)action <= 3;
+            return action >= MouseWheelAction.None && action <= MouseWheelAction.AnyDelta;
         }
 
         /// <summary>
